@@ -111,7 +111,7 @@ namespace Tube_Downloader
         foreach (string subdir in file_entries)
           {          
           string file = subdir;
-          string lng = file.Remove(file.Length - 4).Substring(file.LastIndexOf('\\') + 6).ToUpper();
+          string lng = file.Remove(file.Length - 4).Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 6).ToUpper();
           if (lng=="ENG") engLangPoz = langDictionarys.Count;
             if (lng == lang.ToUpper()) langPoz = langDictionarys.Count;
           TranslatorFull.dictionary d=new dictionary(); d.createDictionary(lng);

@@ -72,7 +72,7 @@ namespace Tube_Downloader
                                  
                                  if (tempInfo.videoTime != "")
                                  {
-                                     TimeSpan tempTimespan = TimeSpan.FromSeconds(Convert.ToDouble(tempInfo.videoTime));
+                                     TimeSpan tempTimespan = TimeSpan.FromSeconds(System.Convert.ToDouble(tempInfo.videoTime));
                                      if (tempTimespan.Hours > 0) tempInfo.videoTime = tempTimespan.Hours.ToString() + ":";
                                      else tempInfo.videoTime = "";
                                      if(tempTimespan.Minutes > 9)tempInfo.videoTime = tempInfo.videoTime + tempTimespan.Minutes.ToString() +":";
@@ -284,7 +284,7 @@ namespace Tube_Downloader
                     {
                         try
                         {
-                            if (Convert.ToInt32(linkSplit[i]) == this.qualityID)
+                            if (System.Convert.ToInt32(linkSplit[i]) == this.qualityID)
                             {
                                 return linkSplit[i + 1];
                             }
@@ -309,7 +309,7 @@ namespace Tube_Downloader
                 {
                     for (int i = 0; i < videoLinkSource.Length; i += 2)
                     {
-                        if (downloadQualityStruct.getDownloadQualityFromId(Convert.ToInt32(videoLinkSource[i])).qualityID != downloadQualityStruct.nullDQ.qualityID)qualitys.Add(Convert.ToInt32(videoLinkSource[i]));
+                        if (downloadQualityStruct.getDownloadQualityFromId(System.Convert.ToInt32(videoLinkSource[i])).qualityID != downloadQualityStruct.nullDQ.qualityID)qualitys.Add(System.Convert.ToInt32(videoLinkSource[i]));
                     }
                 }
                 catch (Exception ex)
@@ -330,7 +330,7 @@ namespace Tube_Downloader
                 {
                     for(int i = 0; i <  videoLinkSource.Length; i+=2)
                     {
-                        if (downloadQualityStruct.getDownloadQualityFromId(Convert.ToInt32(videoLinkSource[i])).qualityID != downloadQualityStruct.nullDQ.qualityID)qualitys.Add(downloadQualityStruct.getDownloadQualityFromId(Convert.ToInt32( videoLinkSource[i])));
+                        if (downloadQualityStruct.getDownloadQualityFromId(System.Convert.ToInt32(videoLinkSource[i])).qualityID != downloadQualityStruct.nullDQ.qualityID)qualitys.Add(downloadQualityStruct.getDownloadQualityFromId(System.Convert.ToInt32( videoLinkSource[i])));
                     }
                 }
                 catch (Exception ex)

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Tube_Downloader;
+using Xunit;
+
+public class LogFileTests : IDisposable
+{
+    string logFolder = Path.Combine(Application.StartupPath, "Log Files");
+    string logFile = Path.Combine(Application.StartupPath, "Log Files", "Log " + DateTime.Today.Day + "." + DateTime.Today.Month + "." + DateTime.Today.Year + ".txt");
+
+    public LogFileTests()
+    {
+        LogFile.useLogFiles = true;
+        LogFile.eraseLogFilesOlder = 10;
+    }
+
+    public void Dispose()
+    {
+        LogFile.useLogFiles = false;
+        LogFile.eraseLogFilesOlder = 0;
+        if (Directory.Exists(logFolder)) Directory.Delete(logFolder, true);
+    }
+
+    [Fact]
+    public void BothFormsWriteTodaysFile()
+    {
+        LogFile.writeLogFile("first message");
+        LogFile.writeLogFile("second message", "download");
+        Assert.Equal(logFile, LogFile.currentLogFilePath().Replace('\\', '/'));
+        string[] lines = File.ReadAllLines(logFile);
+        Assert.Matches(@"^\d\d:\d\d:\d\d first message$", lines[0]);
+        Assert.Matches(@"^\d\d:\d\d:\d\d download$", lines[1]);
+        Assert.Equal("         second message", lines[3]);
+    }
+
+    [Fact]
+    public void TextBoxAndLogFileGetTheLine()
+    {
+        TextBox textBox = new TextBox();
+        LogFile.writeToTextBoxAndLogFile("logged", "shown", textBox);
+        LogFile.writeToTextBoxAndLogFile("logged with type", "type", "shown with type", textBox);
+        Assert.Matches(@"\d\d:\d\d:\d\d shown \r?\n\d\d:\d\d:\d\d shown with type $", textBox.Text);
+        string log = File.ReadAllText(logFile);
+        Assert.Contains(" logged", log);
+        Assert.Contains("type", log);
+        Assert.Contains("         logged with type", log);
+    }
+
+    [Fact]
+    public void NothingIsWrittenWhenLogFilesAreOff()
+    {
+        LogFile.useLogFiles = false;
+        LogFile.writeLogFile("not logged");
+        LogFile.writeLogFile("not logged", "type");
+        Assert.False(File.Exists(logFile));
+    }
+
+    [Fact]
+    public void OnlyFilesOlderThanTheDaysGivenAreErased()
+    {
+        Directory.CreateDirectory(logFolder);
+        DateTime old = DateTime.Today.AddDays(-11), recent = DateTime.Today.AddDays(-9);
+        string oldFile = Path.Combine(logFolder, "Log " + old.Day + "." + old.Month + "." + old.Year + ".txt");
+        string recentFile = Path.Combine(logFolder, "Log " + recent.Day + "." + recent.Month + "." + recent.Year + ".txt");
+        File.WriteAllText(oldFile, "");
+        File.WriteAllText(recentFile, "");
+        LogFile.writeLogFile("today");
+        Assert.Equal(1, LogFile.eraseLogFilesOlderThen(10));
+        Assert.False(File.Exists(oldFile));
+        Assert.True(File.Exists(recentFile));
+        Assert.True(File.Exists(logFile));
+        LogFile.eraseLogFilesOlder = 0;
+        Assert.Equal(0, LogFile.eraseLogFilesOlderThen(1));
+    }
+}
