@@ -93,7 +93,7 @@ public class ConvertTests : IDisposable
         run("ffmpeg", "-v error -f lavfi -i testsrc=size=640x360:rate=25:duration=120 -c:v libx264 -preset ultrafast -f flv \"" + folder + "/video.flv\"");
         ManualResetEvent started = new ManualResetEvent(false);
         youTube.convertProgress = (speed, position, size, timeLeft) => started.Set();
-        Thread stopper = new Thread(() => { started.WaitOne(); youTube.stopConvert(); });
+        Thread stopper = new Thread(() => { started.WaitOne(60000); youTube.stopConvert(); });
         stopper.Start();
         Assert.NotEqual(0, youTube.Convert(video(34, "F2", "Q2"), translate));
         stopper.Join();

@@ -40,7 +40,8 @@ public class LogFileTests : IDisposable
         TextBox textBox = new TextBox();
         LogFile.writeToTextBoxAndLogFile("logged", "shown", textBox);
         LogFile.writeToTextBoxAndLogFile("logged with type", "type", "shown with type", textBox);
-        Assert.Matches(@"\d\d:\d\d:\d\d shown \r?\n\d\d:\d\d:\d\d shown with type $", textBox.Text);
+        LogFile.writeTextBox("shown under its type", "type", textBox);
+        Assert.Matches(@"\d\d:\d\d:\d\d shown \r?\n\d\d:\d\d:\d\d shown with type \r?\n\d\d:\d\d:\d\d type\r?\nshown under its type $", textBox.Text);
         string log = File.ReadAllText(logFile);
         Assert.Contains(" logged", log);
         Assert.Contains("type", log);

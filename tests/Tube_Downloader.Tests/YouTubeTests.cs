@@ -102,7 +102,7 @@ public class YouTubeTests : IDisposable
     {
         VideoDownload.videoInfoStruct info = videoToDownload("http://www.youtube.com/watch?v=Zz9Yy8Xx7Ww", 22);
         string file = Path.Combine(folder, "Cafe en ete.mp4");
-        Thread stopper = new Thread(() => { while (!File.Exists(file)) Thread.Sleep(1); youTube.stopDownload = true; });
+        Thread stopper = new Thread(() => { for (int i = 0; i < 20000 && !File.Exists(file); i++) Thread.Sleep(1); youTube.stopDownload = true; });
         stopper.Start();
         Assert.Equal(0, youTube.Download(info));
         stopper.Join();
