@@ -33,7 +33,7 @@ public class YouTubeTests : IDisposable
         naming.setFileNameingComponents(info);
         info.downloadQuality = quality;
         info.fileFolder = folder;
-        info.fileName = naming.createfileName(folder, quality == 22 ? "mp4" : "flv", false);
+        info.fileName = naming.createfileName(folder, VideoDownloadYouTube.downloadQualityStruct.getDownloadQualityFromId(quality).defaultFormat, false);
         return info;
     }
 
