@@ -42,7 +42,7 @@ public class TranslatorTests : IDisposable
         tabs.TabPages.Add(page);
         GlacialListView list = new GlacialListView { Name = "listViewVideos", ContextMenuStrip = new ContextMenuStrip() };
         list.Columns.Add(new GLVColumn { Name = "columnTitle", Text = "columnTitle" });
-        ToolStripMenuItem format = new ToolStripMenuItem { Name = "menuFormat" };
+        ToolStripMenuItem format = new ToolStripMenuItem { Name = "menuFormat", Text = "menuFormat" };
         format.DropDownItems.Add(new ToolStripMenuItem { Name = "menuFlv" });
         list.ContextMenuStrip.Items.Add(format);
         ToolStrip toolStrip = new ToolStrip();
@@ -107,6 +107,15 @@ public class TranslatorTests : IDisposable
         Assert.Equal("Folder", translate.translateLable("FormMain", "labelFolder"));
         Assert.Equal("Add a link", translate.translateButtonToolTip("toolStripButtonAdd@FormMain"));
         Assert.Equal("Title", translate.translateListViewColumName("columnTitle"));
+
+        // English has no entries for this window: its list view and context menu keep their own text
+        form = window();
+        translate = new TranslatorFull("eng");
+        translate.translateControls("FormMain", form.Controls);
+        list = (GlacialListView)form.Controls[6];
+        Assert.Equal("columnTitle", list.Columns["columnTitle"].Text);
+        Assert.Equal("menuFormat", list.ContextMenuStrip.Items[0].Text);
+        Assert.Equal("", translate.translateListViewColumName("columnTitle"));
     }
 
     [Fact]
