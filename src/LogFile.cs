@@ -40,7 +40,7 @@ namespace Tube_Downloader
                 try
                 {
                     if (errorThread != null && errorThread.IsAlive)
-                        errors.Add(new error(message, messageType, DateTime.Now));
+                        lock (errors) errors.Add(new error(message, messageType, DateTime.Now));
                     else
                         if (File.Exists(Application.StartupPath + "\\Log Files" + "\\Log " + DateTime.Today.Day + "." + DateTime.Today.Month + "." + DateTime.Today.Year + ".txt"))
                             using (StreamWriter fs = File.AppendText(Application.StartupPath + "\\Log Files" + "\\Log " + DateTime.Today.Day + "." + DateTime.Today.Month + "." + DateTime.Today.Year + ".txt"))
@@ -61,7 +61,7 @@ namespace Tube_Downloader
                 }
                 catch
                 {
-                    errors.Add(new error(message, messageType, DateTime.Now));
+                    lock (errors) errors.Add(new error(message, messageType, DateTime.Now));
                     if (errorThread == null || !errorThread.IsAlive)
                     {
                         errorThread = new Thread(writeError);
@@ -81,7 +81,7 @@ namespace Tube_Downloader
                 try
                 {
                     if (errorThread != null && errorThread.IsAlive)
-                        errors.Add(new error(message, "", DateTime.Now));
+                        lock (errors) errors.Add(new error(message, "", DateTime.Now));
                     else
                         if (File.Exists(Application.StartupPath + "\\Log Files" + "\\Log " + DateTime.Today.Day + "." + DateTime.Today.Month + "." + DateTime.Today.Year + ".txt"))
                             using (StreamWriter fs = File.AppendText(Application.StartupPath + "\\Log Files" + "\\Log " + DateTime.Today.Day + "." + DateTime.Today.Month + "." + DateTime.Today.Year + ".txt"))
@@ -98,7 +98,7 @@ namespace Tube_Downloader
                 }
                 catch
                 {
-                    errors.Add(new error(message, "", DateTime.Now));
+                    lock (errors) errors.Add(new error(message, "", DateTime.Now));
                     if (errorThread == null || !errorThread.IsAlive)
                     {
                         errorThread = new Thread(writeError);
@@ -189,7 +189,7 @@ namespace Tube_Downloader
                         writeLogFile(errors[0].message, errors[0].time);
                     else
                         writeLogFile(errors[0].message, errors[0].messageType, errors[0].time);
-                    errors.RemoveAt(0);
+                    lock (errors) errors.RemoveAt(0);
                 }
                 catch { }
             }

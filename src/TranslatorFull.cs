@@ -126,7 +126,7 @@ namespace Tube_Downloader
       oldLangPoz = langPoz;
       for (int i = 0; i < langDictionarys.Count; i++)
         {
-        if (langDictionarys[i].language == newLanguage)
+        if (langDictionarys[i].language == newLanguage.ToUpper())
           {
           langPoz = i;
           return;
@@ -275,12 +275,15 @@ namespace Tube_Downloader
             {
             if (ctrl.GetType() == typeof(ToolStripButton))  //for ToolStripButtons(tags)           
               {
-              ((ToolStripButton)ctrl).ToolTipText = translate(ctrl.Name+"@"+windowName, langDictionarys[langPoz].buttonsToolTipsTranslation);
-              ((ToolStripButton)ctrl).Text = translate(ctrl.Name+"@"+windowName, langDictionarys[langPoz].buttonsTranslation); 
+              value = translate(ctrl.Name+"@"+windowName, langDictionarys[langPoz].buttonsToolTipsTranslation);
+              if (value != "") ((ToolStripButton)ctrl).ToolTipText = value;
+              value = translate(ctrl.Name+"@"+windowName, langDictionarys[langPoz].buttonsTranslation);
+              if (value != "") ((ToolStripButton)ctrl).Text = value;
               }
             if (ctrl.GetType() == typeof(ToolStripLabel)) //for ToolStripLabels(Quality, Format..)           
               {
-              ((ToolStripLabel)ctrl).Text = translate(ctrl.Name+"@"+windowName, langDictionarys[langPoz].labelsTranslation);
+              value = translate(ctrl.Name+"@"+windowName, langDictionarys[langPoz].labelsTranslation);
+              if (value != "") ((ToolStripLabel)ctrl).Text = value;
               }
             }
           }

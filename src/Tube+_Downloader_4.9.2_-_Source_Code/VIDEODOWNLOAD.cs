@@ -85,7 +85,7 @@ namespace Tube_Downloader
 
         private static string GetWindowText(IntPtr hWnd)
         {
-            StringBuilder text = new StringBuilder();
+            StringBuilder text = new StringBuilder(128);
 
             try
             {
@@ -255,7 +255,7 @@ namespace Tube_Downloader
 
         public static string fixWebLink(string webLink)
         {
-            if (webLink.StartsWith("http://"))
+            if (webLink.StartsWith("http://") || webLink.StartsWith("https://"))
                 return webLink;
 
             return "http://" + webLink;

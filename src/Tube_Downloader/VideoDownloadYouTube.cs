@@ -59,7 +59,7 @@ namespace Tube_Downloader
                         }
                         if (xmlr.Name == "author" &&
                      xmlr.NodeType == XmlNodeType.Element)
-                            tempInfo.videoUserName = xmlr.ReadElementString();
+                            if (xmlr.ReadToDescendant("name")) tempInfo.videoUserName = xmlr.ReadElementString();
                          if (xmlr.Name == "title" &&
                      xmlr.NodeType == XmlNodeType.Element)
                              tempInfo.videoTitle = xmlr.ReadElementString();
@@ -154,10 +154,10 @@ namespace Tube_Downloader
         {
             string createdLink = preprocessedLink;
 
-            if (createdLink.ToLower().Contains("www.youtube.com/watch?v=")) createdLink = createdLink.Substring(createdLink.IndexOf("www.youtube.com/watch?v=") + 24);
-            else if (createdLink.ToLower().Contains("www.youtube.com/v/")) createdLink = createdLink.Substring(createdLink.IndexOf("www.youtube.com/v/") + 18);
-            else if(createdLink.ToLower().Contains("www.youtube.com/?v=")) createdLink = createdLink.Substring(createdLink.IndexOf("www.youtube.com/?v=") + 19);
-            else if(createdLink.ToLower().Contains("www.youtube.com/embed/")) createdLink = createdLink.Substring(createdLink.IndexOf("www.youtube.com/embed/") + 22);
+            if (createdLink.ToLower().Contains("www.youtube.com/watch?v=")) createdLink = createdLink.Substring(createdLink.ToLower().IndexOf("www.youtube.com/watch?v=") + 24);
+            else if (createdLink.ToLower().Contains("www.youtube.com/v/")) createdLink = createdLink.Substring(createdLink.ToLower().IndexOf("www.youtube.com/v/") + 18);
+            else if(createdLink.ToLower().Contains("www.youtube.com/?v=")) createdLink = createdLink.Substring(createdLink.ToLower().IndexOf("www.youtube.com/?v=") + 19);
+            else if(createdLink.ToLower().Contains("www.youtube.com/embed/")) createdLink = createdLink.Substring(createdLink.ToLower().IndexOf("www.youtube.com/embed/") + 22);
             
 
             createdLink = removeBeginningWith_First(createdLink, "&");

@@ -79,7 +79,8 @@ def feed_entry(video_id):
         "<id>http://gdata.youtube.com/feeds/api/videos/%s</id>" % video_id,
         "<published>%s</published>" % video["published"],
         "<title type='text'>%s</title>" % html.escape(video["title"]),
-        "<author>%s</author>" % html.escape(video["author"]),
+        "<author><name>%s</name><uri>http://gdata.youtube.com/feeds/api/users/%s</uri></author>"
+        % (html.escape(video["author"]), video["author"]),
         "<yt:duration seconds='%d'/>" % video["duration"],
         "</entry>", ""]).encode("utf-8")
 

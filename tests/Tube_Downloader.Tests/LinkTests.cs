@@ -11,6 +11,7 @@ public class LinkTests
     [Theory]
     [InlineData("http://www.youtube.com/watch?v=a1B2c3D4e5F&feature=related")]
     [InlineData("www.youtube.com/v/a1B2c3D4e5F?fs=1")]
+    [InlineData("http://www.YouTube.com/watch?v=a1B2c3D4e5F")]
     [InlineData("http://www.youtube.com/?v=a1B2c3D4e5F\">")]
     [InlineData("<iframe src='http://www.youtube.com/embed/a1B2c3D4e5F' />")]
     public void YouTubeLinksAreRecognisedAndNormalised(string link)
@@ -33,6 +34,7 @@ public class LinkTests
         Assert.Null(youTube.getRequestedSiteLinkFormats("http://example.com/page")[3]);
         Assert.Equal("http://www.youtube.com/v/a", VideoDownload.fixWebLink("www.youtube.com/v/a"));
         Assert.Equal("http://example.com", VideoDownload.fixWebLink("http://example.com"));
+        Assert.Equal("https://example.com", VideoDownload.fixWebLink("https://example.com"));
         Assert.Equal("34|x", VideoDownload.getStringBetween("a=1&fmt_url_map=34|x&b=2", "fmt_url_map=", "&"));
         Assert.Equal("", VideoDownload.getStringBetween("a=1", "fmt_url_map=", "&"));
         Assert.Equal("a&b", VideoDownload.removeBeginningWith_Last("a&b&c", "&"));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Tube_Downloader;
 using Xunit;
@@ -46,6 +47,24 @@ public class LogFileTests : IDisposable
         Assert.Contains(" logged", log);
         Assert.Contains("type", log);
         Assert.Contains("         logged with type", log);
+    }
+
+    [Fact]
+    public void MessagesQueuedWhileTheFileCannotBeWrittenAreAllWrittenOnce()
+    {
+        // today's file cannot be made: the message waits for the error writer, and those that follow are
+        // added to its list while it writes and removes the first ones
+        Directory.CreateDirectory(logFile);
+        LogFile.writeLogFile("queued 0");
+        Directory.Delete(logFile);
+        for (int i = 1; i < 5000; i++)
+            LogFile.writeLogFile("queued " + i);
+        DateTime end = DateTime.Now.AddSeconds(20);
+        while (File.ReadAllLines(logFile).Length < 5000 && DateTime.Now < end)
+            System.Threading.Thread.Sleep(100);
+        string[] lines = File.ReadAllLines(logFile);
+        Assert.Equal(5000, lines.Length);
+        Assert.Equal(5000, lines.Select(l => l.Substring(9)).Distinct().Count());
     }
 
     [Fact]

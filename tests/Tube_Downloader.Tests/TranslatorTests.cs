@@ -46,8 +46,8 @@ public class TranslatorTests : IDisposable
         format.DropDownItems.Add(new ToolStripMenuItem { Name = "menuFlv" });
         list.ContextMenuStrip.Items.Add(format);
         ToolStrip toolStrip = new ToolStrip();
-        toolStrip.Items.Add(new ToolStripButton { Name = "toolStripButtonAdd" });
-        toolStrip.Items.Add(new ToolStripLabel { Name = "toolStripLabelQuality" });
+        toolStrip.Items.Add(new ToolStripButton { Name = "toolStripButtonAdd", Text = "+", ToolTipText = "+" });
+        toolStrip.Items.Add(new ToolStripLabel { Name = "toolStripLabelQuality", Text = "toolStripLabelQuality" });
         form.Controls.AddRange(new Control[] { new Button { Name = "buttonStart" }, new Label { Name = "labelFolder" },
             new CheckBox { Name = "checkBoxOverwrite" }, new RadioButton { Name = "radioButtonAll" }, group, tabs, list, toolStrip });
         return form;
@@ -82,6 +82,8 @@ public class TranslatorTests : IDisposable
         Assert.Equal("", translate.translateMessageFromOldLangToNewLang("Nothing like it"));
         Assert.Equal("Prevadim", translate.translateMessage("converting"));
         Assert.Equal("Converting", translate.translateMessageForLogFile("converting"));
+        translate.changeLanguage("eng");
+        Assert.Equal("Converting", translate.translateMessage("converting"));
     }
 
     [Fact]
@@ -108,13 +110,15 @@ public class TranslatorTests : IDisposable
         Assert.Equal("Add a link", translate.translateButtonToolTip("toolStripButtonAdd@FormMain"));
         Assert.Equal("Title", translate.translateListViewColumName("columnTitle"));
 
-        // English has no entries for this window: its list view and context menu keep their own text
+        // English has no entries for this window: its list view, context menu and tool strip keep their own text
         form = window();
         translate = new TranslatorFull("eng");
         translate.translateControls("FormMain", form.Controls);
         list = (GlacialListView)form.Controls[6];
         Assert.Equal("columnTitle", list.Columns["columnTitle"].Text);
         Assert.Equal("menuFormat", list.ContextMenuStrip.Items[0].Text);
+        toolStrip = (ToolStrip)form.Controls[7];
+        Assert.Equal(new[] { "+", "+", "toolStripLabelQuality" }, new[] { toolStrip.Items[0].Text, toolStrip.Items[0].ToolTipText, toolStrip.Items[1].Text });
         Assert.Equal("", translate.translateListViewColumName("columnTitle"));
     }
 
