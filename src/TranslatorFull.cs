@@ -108,9 +108,8 @@ namespace Tube_Downloader
         langDictionarys = new List<TranslatorFull.dictionary>();
         //for each lang file -> create a dictionary
         string[] file_entries = System.IO.Directory.GetFiles(Application.StartupPath + @"\Languages", "lang-*.ini", SearchOption.TopDirectoryOnly);
-        foreach (string subdir in file_entries)
+        foreach (string file in file_entries)
           {          
-          string file = subdir;
           string lng = file.Remove(file.Length - 4).Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 6).ToUpper();
           if (lng=="ENG") engLangPoz = langDictionarys.Count;
             if (lng == lang.ToUpper()) langPoz = langDictionarys.Count;

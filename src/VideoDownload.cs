@@ -311,19 +311,15 @@ namespace Tube_Downloader
                                 {
                                     foreach (IAccessible child3 in GetAccessibleChildren(child2))
                                     {
-                                        IAccessible child3_1 = child3;
-
-                                        if (child3_1.get_accName(0) != null && child3_1.get_accName(0).ToLower() == "search bookmarks and history")
+                                        if (child3.get_accName(0) != null && child3.get_accName(0).ToLower() == "search bookmarks and history")
                                         {
-                                            foreach (IAccessible child4 in GetAccessibleChildren(child3_1))
+                                            foreach (IAccessible child4 in GetAccessibleChildren(child3))
                                             {
-                                                IAccessible child4_1 = child4;
-
-                                                if (child4_1.get_accName(0) != null && child4_1.get_accName(0).ToLower() == "search bookmarks and history")
+                                                if (child4.get_accName(0) != null && child4.get_accName(0).ToLower() == "search bookmarks and history")
                                                 {
                                                     try
                                                     {
-                                                        links.Insert(0, child4_1.get_accValue(0));
+                                                        links.Insert(0, child4.get_accValue(0));
                                                     }
                                                     catch { }
                                                 }
@@ -338,23 +334,15 @@ namespace Tube_Downloader
 
                                 if (child2.get_accRole(0).ToString() == "20")
                                 {
-                                    int j = 0;
-
                                     foreach (IAccessible child3 in GetAccessibleChildren(child2))
                                     {
-                                        j++;
-
-                                        IAccessible child3_1 = child3;
-
-                                        if (child3_1.get_accRole(0).ToString() == "38")
+                                        if (child3.get_accRole(0).ToString() == "38")
                                         {
-                                            foreach (IAccessible child4 in GetAccessibleChildren(child3_1))
+                                            foreach (IAccessible child4 in GetAccessibleChildren(child3))
                                             {
-                                                IAccessible child4_1 = child4;
-
                                                 try
                                                 {
-                                                    links.Add(GetAccessibleChildren(child4_1)[0].get_accValue(0));
+                                                    links.Add(GetAccessibleChildren(child4)[0].get_accValue(0));
                                                 }
                                                 catch { }
                                             }
@@ -413,11 +401,9 @@ namespace Tube_Downloader
                                         {
                                             foreach (IAccessible child4 in GetAccessibleChildren(child3))
                                             {
-                                                IAccessible child4_1 = child4;
-
-                                                if (child4_1.get_accName(0) != null && child4_1.get_accName(0).ToLower() == "go to a web site")
+                                                if (child4.get_accName(0) != null && child4.get_accName(0).ToLower() == "go to a web site")
                                                 {
-                                                    foreach (IAccessible child5 in GetAccessibleChildren(child4_1))
+                                                    foreach (IAccessible child5 in GetAccessibleChildren(child4))
                                                         if (child5.get_accName(0) != null && child5.get_accName(0).ToLower() == "go to a web site")
                                                         {
                                                             try
@@ -438,10 +424,8 @@ namespace Tube_Downloader
                                         {
                                             foreach (IAccessible child4 in GetAccessibleChildren(child3))
                                             {
-                                                IAccessible child4_1 = child4;
-
-                                                if (child4_1.get_accRole(0).ToString() == "38")
-                                                    links.Add(GetAccessibleChildren(GetAccessibleChildren(child4_1)[0])[0].get_accValue(0));
+                                                if (child4.get_accRole(0).ToString() == "38")
+                                                    links.Add(GetAccessibleChildren(GetAccessibleChildren(child4)[0])[0].get_accValue(0));
                                             }
                                         }
 
@@ -700,7 +684,7 @@ namespace Tube_Downloader
             {
                 WebRequest req = WebRequest.Create(fixWebLink(weblink));
 
-                StreamReader streamRead = new StreamReader(((HttpWebResponse)req.GetResponse()).GetResponseStream());
+                StreamReader streamRead = new StreamReader(req.GetResponse().GetResponseStream());
 
                 string buf = streamRead.ReadToEnd();
                 buf = HttpUtility.UrlDecode(buf);
@@ -792,7 +776,7 @@ namespace Tube_Downloader
 
                         if (counter + 1 <= totalTime)
                         {
-                            downloadProgress(Math.Round((double)(bytes / totalTime), 2), bytes, totalSize, "");
+                            downloadProgress(Math.Round(bytes / totalTime, 2), bytes, totalSize, "");
                             Application.DoEvents();
                             counter++;
                         }
@@ -952,7 +936,7 @@ namespace Tube_Downloader
         {
             DateTime endTime = DateTime.Now;
             totalTime += (endTime - convertStart).TotalSeconds;
-            convertProgress((double)(ACurrentSize / totalTime), ACurrentDuration, ATotalOutputDuration, 
+            convertProgress(ACurrentSize / totalTime, ACurrentDuration, ATotalOutputDuration, 
                             Math.Round((ATotalOutputDuration - ACurrentDuration) * totalTime / ACurrentDuration));
             convertStart = DateTime.Now;
         }

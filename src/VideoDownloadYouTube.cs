@@ -29,7 +29,6 @@ namespace Tube_Downloader
                 {
                     List<string> videoLinkSource;
                     List<string> tempList;
-                    string[] SplitSource = new string[1];
                     link = fixWebLink(link);
 
                     if (link.IndexOf("http://www.youtube.com/watch?v=") == 0) tempInfo.videoID = link.Substring(31);
@@ -93,7 +92,7 @@ namespace Tube_Downloader
                     // Depending on this header tags and names are changed in this source code.
                     // To enable downloading video links from multiple languages the tag and name should be changed between specific strings.
                     request.Headers.Set(HttpRequestHeader.AcceptLanguage, "en");
-                    StreamReader answer = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
+                    StreamReader answer = new StreamReader(request.GetResponse().GetResponseStream());
                     tempInfo.sourceInfo = answer.ReadToEnd();
                     tempInfo.downloadVideoLinkSource = getStringBetween(tempInfo.sourceInfo, "fmt_url_map=", "&");
                     tempInfo.downloadVideoLinkSource = HttpUtility.UrlDecode(HttpUtility.UrlDecode(tempInfo.downloadVideoLinkSource));
