@@ -689,11 +689,11 @@ namespace Tube_Downloader
                 string buf = streamRead.ReadToEnd();
                 buf = HttpUtility.UrlDecode(buf);
 
-                string[] gdl = buf.Split(getRequestedSiteLinkFormats(weblink), StringSplitOptions.RemoveEmptyEntries);
+                string[] linkParts = buf.Split(getRequestedSiteLinkFormats(weblink), StringSplitOptions.RemoveEmptyEntries);
 
-                for (int i = 1; i < gdl.Length; i++)
+                for (int i = 1; i < linkParts.Length; i++)
                 {
-                    string link = createRequestedSiteLink(gdl[i]);
+                    string link = createRequestedSiteLink(linkParts[i]);
 
                     if (!links.Contains(link) && link.Length > 31)
                     {
